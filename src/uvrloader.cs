@@ -23,6 +23,9 @@ namespace VelmeBex
         public string nickname;
         public bool loggedin = false;
         public int accountid;
+        // the FTP server and the portal's base address, a caller points them at its servers
+        public static string ftpserver = "203.0.113.10";
+        public static string portaladdress = "https://www.uploader-portal.example/";
 
         // wrapper call to start a upload
         //  the type of upload depends on the parameter called initialPath
@@ -65,7 +68,7 @@ namespace VelmeBex
                     initialPath = "/var/www/html/andwinusers/winbundle/";
                 }
                 
-                filepath = filepath + "win\\" + filename;
+                filepath = filepath + "win/" + filename;
                 Debug.Log("listoftaskuploader is loading " + "Windows" + " only please wait until " + "Windows" + " is done ");
                 this.listoftaskuploader(filename, initialPath, filepath, winorand);
             }
@@ -82,7 +85,7 @@ namespace VelmeBex
                     initialPath = "/var/www/html/andwinusers/andbundle/";
                 }
                 
-                filepath = filepath + "and\\" + filename;
+                filepath = filepath + "and/" + filename;
                 Debug.Log("listoftaskuploader is loading " + "android" + " only please wait until " + "android" + " is done ");
                 this.listoftaskuploader(filename, initialPath, filepath, winorand);
             }
@@ -105,8 +108,8 @@ namespace VelmeBex
                     initialPathpluswin = "/var/www/html/andwinusers/winbundle/";
                 }
                 
-                string filepathplusand = filepath + "and\\" + filename;
-                string filepathpluswin = filepath + "win\\" + filename;
+                string filepathplusand = filepath + "and/" + filename;
+                string filepathpluswin = filepath + "win/" + filename;
                 Debug.Log("listoftaskuploader is loading both files please wait until android and windows is done there are four files ");
                 this.listoftaskuploaderall(filename, initialPathplusand, initialPathpluswin, filepathplusand, filepathpluswin, winorand);
             }
@@ -159,7 +162,7 @@ namespace VelmeBex
             CancellationToken token;
             token = default(CancellationToken);
             Debug.Log("UVRUpload BEFORE THE FTP file ");
-            using (AsyncFtpClient ftp = new AsyncFtpClient("203.0.113.10", username, password))
+            using (AsyncFtpClient ftp = new AsyncFtpClient(ftpserver, username, password))
             {
                 Debug.Log("UVRUpload BEFORE THE CRET file ");
                 await ftp.Connect(token);
@@ -191,7 +194,7 @@ namespace VelmeBex
         private string myRoutine(string username, string password)
         {
             // Create a request using a URL that can receive a post.
-            WebRequest request = WebRequest.Create("https://www.uploader-portal.example/loginuload.php");
+            WebRequest request = WebRequest.Create(portaladdress + "loginuload.php");
 
             // Create POST data and convert it to a byte array.
             string postData = "username=" + Uri.EscapeDataString(username);
@@ -280,7 +283,7 @@ namespace VelmeBex
             WWWForm form = new WWWForm();
             form.AddField("username", username);
             form.AddField("password", password);
-            WWW www = new WWW("https://www.uploader-portal.example/loginuload.php", form);
+            WWW www = new WWW(portaladdress + "loginuload.php", form);
             
             yield return www;
 
@@ -325,7 +328,7 @@ namespace VelmeBex
         private string UVRitemkitslist_Routine(int ownerid)
         {
             // Create a request using a URL that can receive a post.
-            WebRequest request = WebRequest.Create("https://www.uploader-portal.example/uvrgetutopianitemkits.php");
+            WebRequest request = WebRequest.Create(portaladdress + "uvrgetutopianitemkits.php");
 
             // Create POST data and convert it to a byte array.
             string postData = "ownerid=" + ownerid;
@@ -405,7 +408,7 @@ namespace VelmeBex
         private string UVRitemkitslistdbadd_Routine(int ownerid)
         {
             // Create a request using a URL that can receive a post.
-            WebRequest request = WebRequest.Create("https://www.uploader-portal.example/uvrgetutopianitemkits.php");
+            WebRequest request = WebRequest.Create(portaladdress + "uvrgetutopianitemkits.php");
 
             // Create POST data and convert it to a byte array.
             string postData = "ownerid=" + ownerid;
@@ -509,7 +512,7 @@ namespace VelmeBex
             
            
 
-             using (AsyncFtpClient ftp = new AsyncFtpClient("203.0.113.10", username, password))
+             using (AsyncFtpClient ftp = new AsyncFtpClient(ftpserver, username, password))
             {
                 await ftp.Connect(token);
                 // create a Progress<FtpProgress> callback handler
@@ -578,7 +581,7 @@ namespace VelmeBex
         public static async Task UVRitemstokitdbadd_Routine(string itemname, string kitsname, int accountid)
         {
             // Create a request using a URL that can receive a post.
-            WebRequest request = WebRequest.Create("https://www.uploader-portal.example/uvraddutopianitemkits.php");
+            WebRequest request = WebRequest.Create(portaladdress + "uvraddutopianitemkits.php");
 
             // Create POST data and convert it to a byte array.
             string postData = "itemname=" + itemname;
