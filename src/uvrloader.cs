@@ -186,12 +186,12 @@ namespace VelmeBex
         //Check if the login infomation is valid. 
         public void UVRlogin(string username, string password)
         {
-            myRoutine(username, password);
+            UVRlogin_Routine(username, password);
             Login(username, password);
         }
 
         //routine in charge of logging in and getting environments.
-        private string myRoutine(string username, string password)
+        private string UVRlogin_Routine(string username, string password)
         {
             // Create a request using a URL that can receive a post.
             WebRequest request = WebRequest.Create(portaladdress + "loginuload.php");
