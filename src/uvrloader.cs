@@ -38,28 +38,28 @@ namespace VelmeBex
 
             int winorand = 0;
             int acountpointer = 0;
-            int someacountpointer = 0;
-            int someacountid = 0;
+            int environmentpointer = 0;
+            int acountid = 0;
 
             foreach (string tempname in environmentname)
             {
 
                 if (tempname == filename)
                 {
-                    acountpointer = someacountpointer;
-                    someacountid = environmentaccountid[someacountpointer];
+                    acountpointer = environmentpointer;
+                    acountid = environmentaccountid[environmentpointer];
 
                 }
-                someacountpointer++;
+                environmentpointer++;
             }
             // now acountpointer i the pos of the right one and acountid is the right account do to the file naming
             //convention. the file name db table holds the account 
             Debug.Log("uploader test whichaccountid:" + acountpointer);
-            Debug.Log("uploader test theaccountidofthisone:" + someacountid);
+            Debug.Log("uploader test theaccountidofthisone:" + acountid);
             if (initialPath == "1")
             {
                 winorand = 1;
-                if(someacountid == -1)
+                if(acountid == -1)
                 {
                     initialPath = "/var/www/html/winbundle/";
                 }
@@ -75,7 +75,7 @@ namespace VelmeBex
             if (initialPath == "2")
             {
                 winorand = 2;
-                if (someacountid == -1)
+                if (acountid == -1)
                 {
                     initialPath = "/var/www/html/andbundle/";
 
@@ -96,7 +96,7 @@ namespace VelmeBex
                 string initialPathpluswin = "/var/www/html/andwinusers/winbundle/";
 
 
-                if (someacountid == -1)
+                if (acountid == -1)
                 {
                     initialPathplusand = "/var/www/html/andbundle/";
                     initialPathpluswin = "/var/www/html/winbundle/";
