@@ -159,8 +159,7 @@ namespace VelmeBex
                 Debug.Log("UVRUpload starting the Android upload file " + filename);
                 whichonearewedoing = " Andriods ";
             }
-            CancellationToken token;
-            token = default(CancellationToken);
+            CancellationToken token = default(CancellationToken);
             Debug.Log("UVRUpload BEFORE THE FTP file ");
             using (AsyncFtpClient ftp = new AsyncFtpClient(ftpserver, username, password))
             {
@@ -486,9 +485,8 @@ namespace VelmeBex
 
         {
             string initialPath = "/var/www/html/utopiantexture/" + accountid + "/";
-            string filepath_ = filepath;
             statusprogress = "textures are uploading please wait";
-            await UploadtextureFileAsync(itemlist, initialPath, filepath_);
+            await UploadtextureFileAsync(itemlist, initialPath, filepath);
             statusprogress = "textures are uploaded please wait connecting to account";
             await UVRitemstokitdbadd(itemlist, kitname, accountid);
             statusprogress = "item connected to account please wait for item(s) upload";
@@ -507,8 +505,7 @@ namespace VelmeBex
             string password = "<ftp-password>";
             string whichonearewedoing = "none";
 
-            CancellationToken token;
-            token = default(CancellationToken);
+            CancellationToken token = default(CancellationToken);
             
            
 
