@@ -269,9 +269,7 @@ namespace VelmeBex
 
         public IEnumerator Login2()
         {
-            {
-                yield return "test";
-            }
+            yield return "test";
         }
 
 
@@ -529,30 +527,23 @@ namespace VelmeBex
                 string newinitalpath = initialPath;
                 string savedfilepath = filepath;
                 
+                foreach (string tempfile in filename)
                 {
-                   
-                    foreach (string tempfile in filename)
+                    filepath = savedfilepath + tempfile + ".png";
+                    newinitalpath = "";
+                    Debug.Log("textures before adding the file newinitalpath:" + newinitalpath);
+                    newinitalpath = initialPath + tempfile + ".png";
+
+                    Debug.Log("textures tempfile:" + tempfile);
+                    Debug.Log("textures filepath:" + filepath);
+                    Debug.Log("textures newinitalpath:" + newinitalpath);
+                    Debug.Log("textures initialPath:" + initialPath);
+                    if (!await ftp.DirectoryExists(initialPath))
                     {
-                        filepath = savedfilepath + tempfile + ".png";
-                        newinitalpath = "";
-                        Debug.Log("textures before adding the file newinitalpath:" + newinitalpath);
-                        newinitalpath = initialPath + tempfile + ".png";
-
-                        Debug.Log("textures tempfile:" + tempfile);
-                        Debug.Log("textures filepath:" + filepath);
-                        Debug.Log("textures newinitalpath:" + newinitalpath);
-                        Debug.Log("textures initialPath:" + initialPath);
-                        if (!await ftp.DirectoryExists(initialPath))
-                        {
-                            await ftp.CreateDirectory(initialPath);
-                        }
-
-                        await ftp.UploadFile(filepath, newinitalpath, FtpRemoteExists.Overwrite, false, FtpVerify.None, progress, token);
+                        await ftp.CreateDirectory(initialPath);
                     }
 
-
-
-
+                    await ftp.UploadFile(filepath, newinitalpath, FtpRemoteExists.Overwrite, false, FtpVerify.None, progress, token);
                 }
                 Debug.Log("textures have been uploaded");
             }
